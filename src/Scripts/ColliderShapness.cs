@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ColliderShapness : MonoBehaviour
+{
+    public float sharpness = 1;
+}

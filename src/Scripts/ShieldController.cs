@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShieldController : MonoBehaviour
+{
+    public float duration = 5;
+
+    void Start()
+    {
+        Destroy(gameObject, duration);
+    }
+}
