@@ -33,7 +33,7 @@ namespace UnityEngine
         {
             var normal = ((Vector2)(self.transform.position - other.transform.position)).normalized;
             var velocity = (other.attachedRigidbody?.velocity ?? Vector2.zero) - (self.attachedRigidbody?.velocity ?? Vector2.zero);
-            var contact = new ContactPoint2D { point = point, normal = normal, collider = other };
+            var contact = new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self };
             return new Collision2D { collider = other, contacts = new[] { contact }, relativeVelocity = velocity };
         }
     }
@@ -50,7 +50,7 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point, normal;
-        public Collider2D collider;
+        public Collider2D collider, otherCollider;
     }
 
     public class Collider2D : Component

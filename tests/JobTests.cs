@@ -241,9 +241,13 @@ public class JobTests
         Physics2D.Contact(rock.GetComponent<Collider2D>(), body, new Vector2(300, 10));
         Assert.Null(Scene.canvas.Find("Blood"));
         rock.GetComponent<Rigidbody2D>().velocity = new Vector2(500, 0);
+        rock.GetComponent<Rigidbody2D>().mass = 0.25f;
+        Physics2D.Contact(rock.GetComponent<Collider2D>(), body, new Vector2(300, 10));
+        Assert.Null(Scene.canvas.Find("Blood"));
+        rock.GetComponent<Rigidbody2D>().mass = 2;
         Physics2D.Contact(rock.GetComponent<Collider2D>(), body, new Vector2(300, 10));
         var blood = Scene.canvas.Find("Blood");
-        Assert.Equal(1.5f, blood.GetComponent<BloodController>().rateOverTimeScale, 3);
+        Assert.Equal(1.917f, blood.GetComponent<BloodController>().rateOverTimeScale, 3);
         Assert.Equal(10, blood.position.y, 2);
     }
 }

@@ -22,7 +22,7 @@ public class StickmanCollisionController : MonoBehaviour
         float sharpness = (colliderShapness == null ? 1.0f : colliderShapness.sharpness);
         
         float mass = (coll.collider.attachedRigidbody == null ? 1.0f : coll.collider.attachedRigidbody.mass);
-        float targetMass = (coll.contacts[0].collider.attachedRigidbody == null ? 1.0f : coll.contacts[0].collider.attachedRigidbody.mass);
+        float targetMass = (coll.contacts[0].otherCollider.attachedRigidbody == null ? 1.0f : coll.contacts[0].otherCollider.attachedRigidbody.mass);
 
         float logicMass = (targetMass < mass ? 2 - targetMass / mass : mass / targetMass);
 
