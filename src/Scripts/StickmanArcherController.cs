@@ -97,15 +97,15 @@ public class StickmanArcherController : MonoBehaviour
             return;
         }
 
-        WeaponIdentifier[] optherChoice = all.Where(x => x.identifier != choice[0].identifier).ToArray();
+        WeaponIdentifier[] otherChoice = all.Where(x => x.identifier != choice[0].identifier).ToArray();
 
-        foreach (WeaponIdentifier var in choice)
+        foreach (WeaponIdentifier weapon in choice)
         {
-            var.gameObject.SetActive(true);
+            weapon.gameObject.SetActive(true);
         }
-        foreach (WeaponIdentifier var in optherChoice)
+        foreach (WeaponIdentifier weapon in otherChoice)
         {
-            var.gameObject.SetActive(false);
+            weapon.gameObject.SetActive(false);
         }
 
         weaponGenerators = transform.GetComponentsInChildren<WeaponGenerator>();
@@ -369,16 +369,16 @@ public class StickmanArcherController : MonoBehaviour
 
         arrow.gameObject.AddComponent<TriggerEnterExitCallback2D>().onTriggerEnter.AddListener(OnArrowTriggerEnter);
 
-        Collider2D arrow_Collider = arrow.GetComponent<Collider2D>();
+        Collider2D arrowCollider = arrow.GetComponent<Collider2D>();
 
         // remove collisions with something
-        foreach (var var in ignoreList)
+        foreach (var ignored in ignoreList)
         {
-            Physics2D.IgnoreCollision(arrow_Collider, var);
+            Physics2D.IgnoreCollision(arrowCollider, ignored);
         }
         if (characterController != null && characterController.GetComponentInChildren<ShieldController>() != null)
         {
-            Physics2D.IgnoreCollision(arrow_Collider, characterController.GetComponentInChildren<ShieldController>().GetComponent<Collider2D>());
+            Physics2D.IgnoreCollision(arrowCollider, characterController.GetComponentInChildren<ShieldController>().GetComponent<Collider2D>());
         }
 
         return arrow;
