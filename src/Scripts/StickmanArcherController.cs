@@ -79,15 +79,13 @@ public class StickmanArcherController : MonoBehaviour
 
     private void setWeapon(int identifier)
     {
-        int id = identifier;
-
         WeaponIdentifier[] all = transform.GetComponentsInChildren<WeaponIdentifier>(true);
         if (all.Length == 0)
         {
             return;
         }
 
-        WeaponIdentifier[] choice = all.Where(x => x.identifier == id).ToArray();
+        WeaponIdentifier[] choice = all.Where(x => x.identifier == identifier).ToArray();
         if (choice == null || choice.Length == 0)
         {
             choice = all.Where(x => x.identifier == all[0].identifier).ToArray();
@@ -297,11 +295,8 @@ public class StickmanArcherController : MonoBehaviour
 
             yield return new WaitForSeconds(delayBeforeShooting);
             
-            WeaponGenerator[] _weaponGenerators = weaponGenerators;
-            for (int i = 0; i < _weaponGenerators.Length; i++)
+            foreach (WeaponGenerator weaponGenerator in weaponGenerators)
             {
-                WeaponGenerator weaponGenerator = _weaponGenerators[i];
-                
                 if (weaponGenerator.gameObject.activeSelf)
                 {
                     weaponGenerator.gameObject.SetActive(false);
@@ -341,10 +336,8 @@ public class StickmanArcherController : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        WeaponGenerator[] _weaponGenerators = weaponGenerators;
-        for (int i = 0; i < _weaponGenerators.Length; i++)
+        foreach (WeaponGenerator weaponGenerator in weaponGenerators)
         {
-            WeaponGenerator weaponGenerator = _weaponGenerators[i];
             weaponGenerator.gameObject.SetActive(true);
         }
     }
