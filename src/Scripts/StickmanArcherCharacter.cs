@@ -43,12 +43,12 @@ public class StickmanArcherCharacter : MonoBehaviour
         }
     }
 
-    bool head = false;
+    bool headShot = false;
     RectTransform bloodParticle;
     Transform headshotTipPrefab;
     AudioClip beHitClip, dieClip;
     AudioSource audioSource;
-    Collision2D tempArgs;
+    Collision2D lastHit;
     void Awake()
     {
         audioSource = gameObject.AddComponent<AudioSource>();
@@ -241,18 +241,18 @@ public class StickmanArcherCharacter : MonoBehaviour
                 {
                     v *= 3;
                     headShotTip();
-                    head = true;
+                    headShot = true;
                 }
             }
-            tempArgs = args;
+            lastHit = args;
             if (args != null)
             {
-                var ran = UniGOFunc.Instantiate(bloodParticle, args.contacts[0].point, Quaternion.identity, args.collider.transform);
-                var blood = ran.GetComponent<BloodController>();
+                var newBlood = UniGOFunc.Instantiate(bloodParticle, args.contacts[0].point, Quaternion.identity, args.collider.transform);
+                var blood = newBlood.GetComponent<BloodController>();
                 blood.transform.rotation = Quaternion.FromToRotation(new Vector2(1, 0), (archer.transform.localScale.x < 0 ? 1 : -1) * -UniGOFunc.collisionVelocity(args));
                 blood.duration = health.currentHealth - v <= 0 ? 0.13f : 0.12f;
                 blood.rateOverTimeScale = 2 * v / 140;
-                Destroy(ran.gameObject, blood.duration + blood.lifeTime);
+                Destroy(newBlood.gameObject, blood.duration + blood.lifeTime);
             }
 
             if (health.currentHealth - v > 0)
@@ -280,13 +280,13 @@ public class StickmanArcherCharacter : MonoBehaviour
         destroyComponent(typeof(ShieldController));
         destroyComponent(typeof(FreezeElement));
 
-        if (tempArgs != null)
+        if (lastHit != null)
         {
-            var dieBody = tempArgs.rigidbody;
-            var contactV = (Vector2)tempArgs.collider.transform.TransformPoint(tempArgs.collider.GetComponent<RectTransform>().rect.center);
+            var dieBody = lastHit.rigidbody;
+            var contactV = (Vector2)lastHit.collider.transform.TransformPoint(lastHit.collider.GetComponent<RectTransform>().rect.center);
             var localV = (Vector2)archer.transform.InverseTransformPoint(contactV);
             float downPercentage = (localV.y - archer.rectTransform.rect.min.y) / (archer.rectTransform.rect.max.y - archer.rectTransform.rect.min.y);
-            var force = UnityEngine.Random.Range(1, 1.7f) * (-UniGOFunc.collisionVelocity(tempArgs) * 1 + new Vector2(0, 50));
+            var force = UnityEngine.Random.Range(1, 1.7f) * (-UniGOFunc.collisionVelocity(lastHit) + new Vector2(0, 50));
 
             die(dieBody, force);
         }
@@ -320,7 +320,7 @@ public class StickmanArcherCharacter : MonoBehaviour
                     var coin = UniGOFunc.Instantiate(coinTakePrefab.transform, UniGOFunc.getParent(transform, typeof(Canvas))).GetComponent<CoinTakeController>();
                     coin.transform.position = archer.rectTransform.TransformPoint(new Vector2(archer.rectTransform.rect.center.x, archer.rectTransform.rect.max.y) + new Vector2(0, 35));
 
-                    if (head)
+                    if (headShot)
                         coin.cost = 15;
                     else
                         coin.cost = 10;
