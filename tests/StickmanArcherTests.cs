@@ -4,11 +4,11 @@ using Xunit;
 
 // From the example's scene: archer A (StickmanA) facing archer B (StickmanB), 100 health each;
 // an Arrow does 30 damage.
-public class JobTests
+public class StickmanArcherTests
 {
     StickmanArcherCharacter a, b;
 
-    public JobTests()
+    public StickmanArcherTests()
     {
         Scene.Load();
         a = Scene.Archer("A", "StickmanA", -300, false);
